@@ -68,6 +68,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
             if (!ApplicationStart())
             {
                 Load += (s, e) => Close();
+                return;
             }
 
             this.SELECT_YOUR_ACCOUNT_NUMBER.Text = this.languageMapper.Get(this.currentCulture, "SELECT_YOUR_ACCOUNT_NUMBER");
