@@ -38,6 +38,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
         private System.Windows.Forms.ToolStripMenuItem EXIT;
         private System.Windows.Forms.ToolStripMenuItem HELP;
         private System.Windows.Forms.ToolStripMenuItem ABOUT;
+        private System.Windows.Forms.ToolStripMenuItem GENERATE_DIAGNOSTICS;
         private System.Windows.Forms.ComboBox AccountNumberComboBox;
         private System.Windows.Forms.Label SELECT_YOUR_ACCOUNT_NUMBER;
         private System.Windows.Forms.GroupBox configureGroup;
@@ -262,6 +263,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
                 this.diagnosticsTextBox.ReadOnly = true;
 
                 this.Controls.Add(this.diagnosticsGroupBox);
+                this.ClientSize = new System.Drawing.Size(this.ClientSize.Width, this.diagnosticsGroupBox.Bottom + 6);
             }
         }
 
@@ -465,7 +467,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
                         var prfPath = pRFHelper.GeneratePrf();
                         if (!string.IsNullOrEmpty(prfPath))
                         {
-                            var result = Process.Start("OUTLOOK.exe", "/importprf \"" + prfPath);
+                            var result = Process.Start("OUTLOOK.exe", "/importprf \"" + prfPath + "\"");
                             okToContinue = true;
                         }
                     }
@@ -576,6 +578,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
             this.EXIT = new System.Windows.Forms.ToolStripMenuItem();
             this.HELP = new System.Windows.Forms.ToolStripMenuItem();
             this.ABOUT = new System.Windows.Forms.ToolStripMenuItem();
+            this.GENERATE_DIAGNOSTICS = new System.Windows.Forms.ToolStripMenuItem();
             this.configureGroup = new System.Windows.Forms.GroupBox();
             this.continueAction = new System.Windows.Forms.Button();
             this.optionUninstall = new System.Windows.Forms.RadioButton();
@@ -741,7 +744,8 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
             // HELP
             // 
             this.HELP.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.ABOUT});
+            this.ABOUT,
+            this.GENERATE_DIAGNOSTICS});
             this.HELP.Name = "HELP";
             this.HELP.ShortcutKeys = System.Windows.Forms.Keys.Alt | System.Windows.Forms.Keys.H;
             this.HELP.Size = new System.Drawing.Size(44, 20);
@@ -753,6 +757,13 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
             this.ABOUT.Size = new System.Drawing.Size(107, 22);
             this.ABOUT.Text = "&About";
             this.ABOUT.Click += new System.EventHandler(this.aboutToolStripMenuItem_Click);
+            // 
+            // GENERATE_DIAGNOSTICS
+            // 
+            this.GENERATE_DIAGNOSTICS.Name = "GENERATE_DIAGNOSTICS";
+            this.GENERATE_DIAGNOSTICS.Size = new System.Drawing.Size(185, 22);
+            this.GENERATE_DIAGNOSTICS.Text = "Generate Diagnostics";
+            this.GENERATE_DIAGNOSTICS.Click += new System.EventHandler(this.generateDiagnosticsToolStripMenuItem_Click);
             // 
             // configureGroup
             // 

@@ -217,7 +217,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
         /// <summary>
         /// Enumerate the passed credentials
         /// </summary>
-        [DllImport("Advapi32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+        [DllImport("Advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall)]
         // ReSharper disable once BuiltInTypeReferenceStyle
         // ReSharper disable once IdentifierTypo
         public static extern int CredEnumerateW(string filter, uint flags, out uint count, out IntPtr credentialArray);
@@ -232,7 +232,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
         /// <summary>
         /// Deletes the provided credentials.
         /// </summary>
-        [DllImport("Advapi32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+        [DllImport("Advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall)]
         // ReSharper disable once BuiltInTypeReferenceStyle
         // ReSharper disable once IdentifierTypo
         public static extern int CredDeleteW(string targetName, uint type, uint flags);
