@@ -247,7 +247,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
             {
                 this.diagnosticsGroupBox = new System.Windows.Forms.GroupBox();
                 this.diagnosticsGroupBox.Controls.Add(this.diagnosticsTextBox);
-                this.diagnosticsGroupBox.Location = new System.Drawing.Point(12, 439);
+                this.diagnosticsGroupBox.Location = new System.Drawing.Point(12, this.configureGroup.Bottom + 3);
                 this.diagnosticsGroupBox.Name = "diagnosticsGroupBox";
                 this.diagnosticsGroupBox.Size = new System.Drawing.Size(317, 118);
                 this.diagnosticsGroupBox.TabIndex = 14;
@@ -493,7 +493,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
 
         private bool IsAccountNumberSelected()
         {
-            return this.AccountNumberComboBox.Visible && this.AccountNumberComboBox.SelectedItem.ToString() != this.languageMapper.Get(this.currentCulture, "NONE_SELECTED");
+            return this.AccountNumberComboBox.Visible && this.AccountNumberComboBox.SelectedIndex > 0;
         }
 
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)

@@ -139,6 +139,22 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
         }
 
         [Fact]
+        public void WithNoAccountSelectedAfterALanguageChangeNoCredentialIsDeleted()
+        {
+            MainDriver.Reset();
+            MainDriver.InstallOutlook("16");
+            string store = Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".credential-store");
+            File.WriteAllText(store, "MS.Outlook:jo\t1\tJO@contoso.example\n");
+            using (MainDriver driver = new MainDriver())
+            {
+                driver.Click("deFlag");
+                driver.Type("jo@contoso.example");
+                driver.Continue("optionManualSetup");
+                Assert.Equal("MS.Outlook:jo\t1\tJO@contoso.example\n", File.ReadAllText(store));
+            }
+        }
+
+        [Fact]
         public void SavedAccountsAreListedAfterNoneSelectedAndRebuiltAfterEachContinue()
         {
             MainDriver.Reset();
