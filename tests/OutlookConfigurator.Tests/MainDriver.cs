@@ -37,6 +37,12 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
             Application.DoEvents();
         }
 
+        /// <summary>Gets the credential-store stand-in's file.</summary>
+        public static string CredentialStore => Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".credential-store");
+
+        /// <summary>Gets the Outlook stand-in's log.</summary>
+        public static string OutlookLog => Path.Combine(Environment.GetEnvironmentVariable("HOME"), "outlook-stand-in.log");
+
         /// <summary>Gets the roaming application-data folder.</summary>
         public static string AppData => Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
@@ -57,8 +63,8 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
             }
 
             Directory.CreateDirectory(AppData);
-            File.Delete(Path.Combine(home, ".credential-store"));
-            File.Delete(Path.Combine(home, "outlook-stand-in.log"));
+            File.Delete(CredentialStore);
+            File.Delete(OutlookLog);
             string path = Environment.GetEnvironmentVariable("PATH");
             if (!path.Contains(Stubs))
             {

@@ -21,8 +21,6 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
 
         private static string Redirect => Path.Combine(MainDriver.AppData, "provider_redirect.xml");
 
-        private static string OutlookLog => Path.Combine(Environment.GetEnvironmentVariable("HOME"), "outlook-stand-in.log");
-
         [Fact]
         public void AutomatedSetupWithOutlook16AddsTheProfileKeyAndStartsOutlook()
         {
@@ -39,7 +37,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
                 Assert.Equal("1", Registry.GetValue(Options, "PickLogonProfile", null));
                 Assert.NotNull(Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\16.0\Outlook\Profiles\jo@contoso.example"));
                 Assert.Contains("<RedirectUrl>https://exchange-eu.example/autodiscover/autodiscover.xml</RedirectUrl>", File.ReadAllText(Redirect));
-                Assert.EndsWith("OUTLOOK.exe started with arguments: \n", MainDriver.WaitForFile(OutlookLog));
+                Assert.EndsWith("OUTLOOK.exe started with arguments: \n", MainDriver.WaitForFile(MainDriver.OutlookLog));
             }
         }
 
@@ -57,7 +55,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
                 Assert.Equal(Redirect, Registry.GetValue(Office + @"15.0\Outlook\AutoDiscover", "contoso.example", null));
                 Assert.Null(Registry.GetValue(Office + @"15.0\Outlook\AutoDiscover", "PreferLocalXML", null));
                 Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\16.0\Outlook\Profiles\jo@contoso.example"));
-                string log = MainDriver.WaitForFile(OutlookLog);
+                string log = MainDriver.WaitForFile(MainDriver.OutlookLog);
                 string prf = log.Split('\n').Single(line => line.StartsWith("importprf file: ")).Substring(16);
                 Assert.Contains("OUTLOOK.exe started with arguments: /importprf " + prf + "\n", log);
                 Assert.Contains("MailboxName=jo@contoso.example\nHomeServer=mailserver01.example\nRPCoverHTTPflags=0x0027\nRPCProxyServer=exchange.eu.example\nRPCProxyPrincipalName=msstd:exchange-us.example\n", log);
@@ -78,7 +76,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
                 Assert.Equal(Redirect, Registry.GetValue(Office + @"16.0\Outlook\AutoDiscover", "contoso.example", null));
                 Assert.True(File.Exists(Redirect));
                 Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\16.0\Outlook\Profiles\jo@contoso.example"));
-                Assert.False(File.Exists(OutlookLog));
+                Assert.False(File.Exists(MainDriver.OutlookLog));
                 Assert.True(driver.Get<RadioButton>("optionUninstall").Enabled);
             }
         }
@@ -94,7 +92,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
             File.WriteAllText(Path.Combine(outlookFolder, "A123.nk2"), string.Empty);
             File.WriteAllText(Path.Combine(outlookFolder, "B9.ost"), string.Empty);
             File.WriteAllText(Path.Combine(MainDriver.AppData, "redirect.xml"), string.Empty);
-            string store = Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".credential-store");
+            string store = MainDriver.CredentialStore;
             File.WriteAllText(store, "MS.Outlook:A123\t1\texchange\\A123\nMS.Outlook:jo\t1\tJO@contoso.example\nother\t2\tbob@other.example\n");
             using (MainDriver driver = new MainDriver())
             {
@@ -143,7 +141,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
         {
             MainDriver.Reset();
             MainDriver.InstallOutlook("16");
-            string store = Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".credential-store");
+            string store = MainDriver.CredentialStore;
             File.WriteAllText(store, "MS.Outlook:jo\t1\tJO@contoso.example\n");
             using (MainDriver driver = new MainDriver())
             {
