@@ -499,7 +499,8 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
             WebHelper webHelper = new WebHelper();
-            this.DiagnosticsRecordString("Requested server name: " + webHelper.GetRequestedServer("exchange.eu.example"));
+            string requestedServer = webHelper.GetRequestedServer("exchange.eu.example");
+            this.Invoke(new Action(() => this.DiagnosticsRecordString("Requested server name: " + requestedServer)));
         }
 
         private bool WarnedIfOutlookRunning()

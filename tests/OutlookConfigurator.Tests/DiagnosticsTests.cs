@@ -21,27 +21,36 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
         {
             MainDriver.Reset();
             MainDriver.InstallOutlook("16");
-            using (MainDriver driver = new MainDriver())
+            bool checkCalls = Control.CheckForIllegalCrossThreadCalls;
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
             {
-                driver.Type("jo@contoso.example");
-                driver.Get<ToolStripMenuItem>("GENERATE_DIAGNOSTICS").PerformClick();
-                Application.DoEvents();
-
-                GroupBox box = driver.Get<GroupBox>("diagnosticsGroupBox");
-                Assert.True(box.Visible);
-                Assert.True(driver.Form.ClientRectangle.Contains(box.Bounds));
-                TextBox text = driver.Get<TextBox>("diagnosticsTextBox");
-                for (int i = 0; i < 100 && !text.Text.Contains("Requested server name: "); i++)
+                using (MainDriver driver = new MainDriver())
                 {
-                    Thread.Sleep(100);
+                    driver.Type("jo@contoso.example");
+                    driver.Get<ToolStripMenuItem>("GENERATE_DIAGNOSTICS").PerformClick();
                     Application.DoEvents();
-                }
 
-                Assert.Contains("Outlook Configurator started", text.Text);
-                Assert.Contains("Currently selected eNumber: None selected", text.Text);
-                Assert.Contains("Currently selected email address: jo@contoso.example", text.Text);
-                Assert.Contains("Registry Configured for email domain: contoso.example is False", text.Text);
-                Assert.Contains("Requested server name: " + Name + Environment.NewLine, text.Text);
+                    GroupBox box = driver.Get<GroupBox>("diagnosticsGroupBox");
+                    Assert.True(box.Visible);
+                    Assert.True(driver.Form.ClientRectangle.Contains(box.Bounds));
+                    TextBox text = driver.Get<TextBox>("diagnosticsTextBox");
+                    for (int i = 0; i < 100 && !text.Text.Contains("Requested server name: "); i++)
+                    {
+                        Thread.Sleep(100);
+                        Application.DoEvents();
+                    }
+
+                    Assert.Contains("Outlook Configurator started", text.Text);
+                    Assert.Contains("Currently selected eNumber: None selected", text.Text);
+                    Assert.Contains("Currently selected email address: jo@contoso.example", text.Text);
+                    Assert.Contains("Registry Configured for email domain: contoso.example is False", text.Text);
+                    Assert.Contains("Requested server name: " + Name + Environment.NewLine, text.Text);
+                }
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = checkCalls;
             }
         }
 
