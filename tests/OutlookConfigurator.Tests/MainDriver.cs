@@ -4,6 +4,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.Diagnostics;
     using System.IO;
     using System.Linq;
     using System.Reflection;
@@ -62,7 +63,6 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
                 Directory.Delete(AppData, true);
             }
 
-            Directory.CreateDirectory(AppData);
             File.Delete(CredentialStore);
             File.Delete(OutlookLog);
             string path = Environment.GetEnvironmentVariable("PATH");
@@ -72,10 +72,14 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
             }
         }
 
-        /// <summary>Does to the registry what installing that Outlook does.</summary>
+        /// <summary>Installs that Outlook for the user through the install stand-in.</summary>
         public static void InstallOutlook(string version)
         {
-            Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Office\" + version + @".0\Outlook\AutoDiscover").Close();
+            using (Process install = Process.Start(Path.Combine(Stubs, "outlook", "install"), version))
+            {
+                install.WaitForExit();
+                Assert.Equal(0, install.ExitCode);
+            }
         }
 
         /// <summary>Waits up to ten seconds for a file that another process writes, and reads it.</summary>
