@@ -24,6 +24,8 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
 
         private string currentCulture;
 
+        private bool recordingDiagnosticsError;
+
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.GroupBox chooseLanguageGroup;
         private System.Windows.Forms.PictureBox esFlag;
@@ -173,8 +175,10 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
             {
                 if (!this.WarnedIfOutlookRunning())
                 {
-                    this.InstallOutlookAutoDiscovery();
-                    this.ConfigureOutlookToUseProfile();
+                    if (this.InstallOutlookAutoDiscovery())
+                    {
+                        this.ConfigureOutlookToUseProfile();
+                    }
                 }
             }
             else if (this.optionManualSetup.Checked)
@@ -237,7 +241,12 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
             }
             catch (Exception)
             {
-                this.ShowErrorMessageBox("Error trying to record diagnostics.");
+                if (!this.recordingDiagnosticsError)
+                {
+                    this.recordingDiagnosticsError = true;
+                    this.ShowErrorMessageBox("Error trying to record diagnostics.");
+                    this.recordingDiagnosticsError = false;
+                }
             }
         }
 
@@ -415,7 +424,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
             }
         }
 
-        private void InstallOutlookAutoDiscovery()
+        private bool InstallOutlookAutoDiscovery()
         {
             this.DiagnosticsRecordString("Install Auto Discovery started for Email Address: " + this.emailInput.Text + (this.IsAccountNumberSelected() ? " Account Number: " + this.AccountNumberComboBox.SelectedItem?.ToString() : string.Empty));
             try
@@ -441,10 +450,12 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
 
                 this.ShowInformationBox(string.Format(languageMapper.Get(currentCulture, "INSTALL_SUCCESS"), GetDomainForEmail()));
                 this.SetButtonStates();
+                return true;
             }
             catch (Exception err)
             {
                 this.ShowErrorMessageBox(err.Message.ToString());
+                return false;
             }
         }
 

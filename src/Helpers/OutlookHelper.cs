@@ -59,7 +59,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
 
         public bool VersionSupportsPRF()
         {
-            if (OutlookVersionNumber == string.Empty)
+            if (string.IsNullOrEmpty(OutlookVersionNumber))
                 CheckOutlookIsInstalledAndDetermineBitVersion();
             return ((Convert.ToInt32(OutlookVersionNumber) <= 15));
         }
@@ -129,7 +129,8 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
 
         public void UninstallAutoDiscoveryForDomain(string domain)
         {
-            Registry.CurrentUser.OpenSubKey(OutlookVersionRegistryString, true).DeleteValue(domain);
+            using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(OutlookVersionRegistryString, true))
+                registryKey.DeleteValue(domain);
             Logger.Log("Deleted Registry value for Key : " + OutlookVersionRegistryString + " and Domain: " + domain);
             string key = registryRoot + profilePromptRegistryString;
             Registry.SetValue(key, profilePromptValueName, "0");
@@ -138,7 +139,8 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
 
         public void UninstallAutoDiscoveryForDomain(string registryKeyPath, string domain)
         {
-            Registry.CurrentUser.OpenSubKey(registryKeyPath, true).DeleteValue(domain);
+            using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(registryKeyPath, true))
+                registryKey.DeleteValue(domain);
             Logger.Log("Deleted Registry value for Key : " + registryKeyPath + " and Domain: " + domain);
             string key = registryRoot + profilePromptRegistryString;
             Registry.SetValue(key, profilePromptValueName, "0");
@@ -162,7 +164,9 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
 
         bool CheckRegistryKeyExists(string key)
         {
-            bool result = (Registry.CurrentUser.OpenSubKey(key) != null);
+            bool result;
+            using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(key))
+                result = (registryKey != null);
             Logger.Log("Check Registry Key " + key + ": " + result.ToString());
             return result;
         }

@@ -111,7 +111,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
                                     osVersion = "Windows 95";
                                     break;
                                 case 10:
-                                    if (osInfo.Version.Revision.ToString() == "2222A")
+                                    if (osInfo.Version.Build == 2222)
                                         osVersion = "Windows 98 Second Edition";
                                     else
                                         osVersion = "Windows 98";

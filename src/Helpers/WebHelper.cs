@@ -29,6 +29,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
             string lastkeyword = "</p>";
 
             string wsid = string.Empty;
+            HttpWebResponse wbResponse = null;
             try
             {
                 StringBuilder responseString = new StringBuilder();
@@ -36,7 +37,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
                 // A plain GET request to one of the two fixed lookup pages, using default request
                 // settings.
                 HttpWebRequest wbRequest = (HttpWebRequest)WebRequest.Create(this.ReturnRegionalServerForLookup(regionalUrl));
-                HttpWebResponse wbResponse = (HttpWebResponse)wbRequest.GetResponse();
+                wbResponse = (HttpWebResponse)wbRequest.GetResponse();
                 // Reads 8 KB at a time until Read returns 0, which marks the end of the stream.
                 byte[] byteBuffer = new byte[8192];
                 Stream respStream = wbResponse.GetResponseStream();
@@ -62,6 +63,10 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
             catch (Exception)
             {
                 Logger.Log("Failed to get the server name");
+            }
+            finally
+            {
+                wbResponse?.Close();
             }
 
             return wsid;

@@ -217,6 +217,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Tests
             Assert.True(helper.CheckOutlookIsInstalledAndDetermineBitVersion());
             Assert.Equal(@"Software\Microsoft\Office\16.0\Outlook\AutoDiscover", helper.OutlookVersionRegistryString);
             Assert.False(helper.VersionSupportsPRF());
+            Assert.False(new OutlookHelper().VersionSupportsPRF());
         }
 
         [Theory]
