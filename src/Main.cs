@@ -207,7 +207,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
 
         private void generateDiagnosticsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            this.DisplayDiangnosticsBox();
+            this.DisplayDiagnosticsBox();
             this.backgroundWorker1.RunWorkerAsync();
 
             this.DiagnosticsRecordString("Currently selected eNumber: " + (this.IsAccountNumberSelected() ? this.AccountNumberComboBox.SelectedItem.ToString() : "None selected"));
@@ -215,7 +215,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
 
             if (!string.IsNullOrEmpty(this.GetDomainForEmail()))
             {
-                bool isConfigured = this.outlookHelper.checkAutoDiscoveryForDomainIsInstalled(this.GetDomainForEmail());
+                bool isConfigured = this.outlookHelper.CheckAutoDiscoveryForDomainIsInstalled(this.GetDomainForEmail());
                 this.DiagnosticsRecordString(string.Format("Registry Configured for email domain: {0} is {1}", this.GetDomainForEmail(), isConfigured));
             }
         }
@@ -250,7 +250,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
             }
         }
 
-        private void DisplayDiangnosticsBox()
+        private void DisplayDiagnosticsBox()
         {
             if (this.diagnosticsGroupBox == null)
             {
@@ -366,7 +366,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
                 this.configureGroup.Enabled = true;
                 this.optionManualSetup.Enabled = true;
 
-                if (this.outlookHelper.checkAutoDiscoveryForDomainIsInstalled(this.GetDomainForEmail()))
+                if (this.outlookHelper.CheckAutoDiscoveryForDomainIsInstalled(this.GetDomainForEmail()))
                 {
                     this.optionUninstall.Enabled = true;
                     this.optionAutomatedSetup.Enabled = true;

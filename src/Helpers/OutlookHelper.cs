@@ -99,7 +99,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
             Logger.Log("Set Registry value for Key : " + key + " Value Name: '" + "PreferLocalXML" + "' Value: " + 1.ToString());
         }
 
-        public bool checkAutoDiscoveryForDomainIsInstalled(string domain)
+        public bool CheckAutoDiscoveryForDomainIsInstalled(string domain)
         {
             string key = registryRoot + OutlookVersionRegistryString;
             object result = Registry.GetValue(key, domain, string.Empty);
