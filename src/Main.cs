@@ -201,8 +201,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
         {
             string informationTitle = this.languageMapper.Get(this.currentCulture, "ABOUT_CONFIGURATOR");
-            Form sourceForm = this;
-            MessageBox.Show(sourceForm, this.GetAboutMessage(), informationTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            MessageBox.Show(this, this.GetAboutMessage(), informationTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
         private void generateDiagnosticsToolStripMenuItem_Click(object sender, EventArgs e)
@@ -278,9 +277,8 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
 
         private void ShowInformationBox(string messageText)
         {
-            Form sourceForm = this;
             string titleText = this.languageMapper.Get(this.currentCulture, "INFORMATION");
-            MessageBox.Show(sourceForm, messageText, titleText, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            MessageBox.Show(this, messageText, titleText, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
         private void ShowErrorMessageBox(string messageText)
@@ -291,8 +289,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
         private void ShowErrorMessageBox(string messageText, string title)
         {
             this.DiagnosticsRecordString(title + " : " + messageText);
-            Form sourceForm = this;
-            MessageBox.Show(sourceForm, messageText, title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show(this, messageText, title, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         private void RemovePreviousConfigurations()
@@ -420,7 +417,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
             }
             catch (Exception err)
             {
-                this.ShowErrorMessageBox(err.Message.ToString());
+                this.ShowErrorMessageBox(err.Message);
             }
         }
 
@@ -436,7 +433,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
             }
             catch (Exception err)
             {
-                this.ShowErrorMessageBox(err.Message.ToString());
+                this.ShowErrorMessageBox(err.Message);
             }
 
             try
@@ -454,7 +451,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
             }
             catch (Exception err)
             {
-                this.ShowErrorMessageBox(err.Message.ToString());
+                this.ShowErrorMessageBox(err.Message);
                 return false;
             }
         }
@@ -478,13 +475,13 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
                         var prfPath = pRFHelper.GeneratePrf();
                         if (!string.IsNullOrEmpty(prfPath))
                         {
-                            var result = Process.Start("OUTLOOK.exe", "/importprf \"" + prfPath + "\"");
+                            Process.Start("OUTLOOK.exe", "/importprf \"" + prfPath + "\"");
                             okToContinue = true;
                         }
                     }
                     catch (Exception err)
                     {
-                        this.ShowErrorMessageBox(err.Message.ToString(), this.languageMapper.Get(this.currentCulture, "OUTLOOK_RUNNING_TITLE"));
+                        this.ShowErrorMessageBox(err.Message, this.languageMapper.Get(this.currentCulture, "OUTLOOK_RUNNING_TITLE"));
                         okToContinue = false;
                     }
                 }
@@ -518,10 +515,9 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
         {
             if (this.outlookHelper.IsOutlookRunning())
             {
-                Form sourceForm = this;
                 string messageText = this.languageMapper.Get(this.currentCulture, "OUTLOOK_RUNNING_TEXT");
                 string titleText = this.languageMapper.Get(this.currentCulture, "OUTLOOK_RUNNING_TITLE");
-                MessageBox.Show(sourceForm, messageText, titleText, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, messageText, titleText, MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                 return true;
             }
@@ -555,8 +551,8 @@ namespace TelriDor.ElvoTec.OutlookConfigurator
 
         private string GetAboutMessage()
         {
-            string exchangeServerMessage = string.Format("{0}", this.languageMapper.Get(this.currentCulture, "Microsoft Exchange Server"));
-            string exchangeUrlMessage = string.Format("{0}", this.languageMapper.Get(this.currentCulture, "Exchange URL"));
+            string exchangeServerMessage = this.languageMapper.Get(this.currentCulture, "Microsoft Exchange Server");
+            string exchangeUrlMessage = this.languageMapper.Get(this.currentCulture, "Exchange URL");
             string configuratorVersionMessage = string.Format(this.languageMapper.Get(this.currentCulture, "CONFIGURATOR_VERSION"), FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion);
 
             return string.Format("{1}{0}{2}: {3}{0}{4}: {5}", Environment.NewLine, configuratorVersionMessage, exchangeServerMessage, "mailserver01.example", exchangeUrlMessage, "exchange.eu.example");

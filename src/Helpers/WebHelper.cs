@@ -41,7 +41,6 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
                 // Reads 8 KB at a time until Read returns 0, which marks the end of the stream.
                 byte[] byteBuffer = new byte[8192];
                 Stream respStream = wbResponse.GetResponseStream();
-                string responseData = null;
                 int returnValue;
                 do
                 {
@@ -49,8 +48,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
                     if (returnValue != 0)
                     {
                         // Each chunk is decoded as ASCII, so any byte above 127 becomes '?'.
-                        responseData = Encoding.ASCII.GetString(byteBuffer, 0, returnValue);
-                        responseString.Append(responseData);
+                        responseString.Append(Encoding.ASCII.GetString(byteBuffer, 0, returnValue));
                     }
                 }
                 while (returnValue > 0);

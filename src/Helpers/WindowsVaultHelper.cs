@@ -265,7 +265,7 @@ namespace TelriDor.ElvoTec.OutlookConfigurator.Helpers
 
             // Walks the array through a separate copy, so credentialArrayPointer still holds the
             // block's start for CredFree.
-            IntPtr pointer = new IntPtr(credentialArrayPointer.ToInt64());
+            IntPtr pointer = credentialArrayPointer;
 
             // Storing all the cedential info into the list.
             List<CredInfo> listOfCreds = new List<CredInfo>();
